@@ -85,8 +85,8 @@ namespace Valmebex.Logger.PrimeProbe2
         /// </summary>
         SensorInsertion m_SensorInsertion = new SensorInsertion(SensorInsertion.Position.CentreLine);
         MeasureProfile m_MeasureProfile = new MeasureProfile(MeasureProfile.Characteristic.MaxLife);
-        Valmebex.Measure.Unit m_Volume = Valmebex.Measure.VolumeUnit.GetUnit(Valmebex.Measure.VolumeUnit.Units.cubicmetres);
-        Valmebex.Measure.Unit m_Flow = Valmebex.Measure.FlowUnit.GetUnit(Valmebex.Measure.FlowUnit.Units.Cubicmetresperhour);
+        Valmebex.Measure.Unit m_Volume = Valmebex.Measure.VolumeUnit.GetUnit(Valmebex.Measure.VolumeUnit.Units.Cubic_Metres);
+        Valmebex.Measure.Unit m_Flow = Valmebex.Measure.FlowUnit.GetUnit(Valmebex.Measure.FlowUnit.Units.CubicMetresPerHour);
         Valmebex.Measure.Duration m_Ch1PulseTime = PulseDuration.GetUnit(0);
         Valmebex.Measure.Duration m_Ch2PulseTime = PulseDuration.GetUnit(0);
         double m_dblCutOffThreshold = 0.5;
@@ -681,7 +681,7 @@ namespace Valmebex.Logger.PrimeProbe2
             // converted to the current flow units.
             double dblMax = (m_intPipeDiameter * m_intPipeDiameter * DblFullScaleConst);
             double dblMin = dblMax / 25;
-            Valmebex.Measure.FlowUnit fu = Valmebex.Measure.FlowUnit.GetUnit(Valmebex.Measure.FlowUnit.Units.Cubicmetresperhour);
+            Valmebex.Measure.FlowUnit fu = Valmebex.Measure.FlowUnit.GetUnit(Valmebex.Measure.FlowUnit.Units.CubicMetresPerHour);
             dblMax = fu.ConvertTo(dblMax, m_Flow);
             dblMin = fu.ConvertTo(dblMin, m_Flow);
             // This also overwrites the limitFullScale field, so the field follows the last
@@ -735,7 +735,7 @@ namespace Valmebex.Logger.PrimeProbe2
         private String CheckPulseRange(double pulseValue, ref bool blnSuccess)
         {            
             Limit limit = limitPulseValue;
-            Valmebex.Measure.VolumeUnit localUnits = Valmebex.Measure.VolumeUnit.GetUnit(Valmebex.Measure.VolumeUnit.Units.litres);
+            Valmebex.Measure.VolumeUnit localUnits = Valmebex.Measure.VolumeUnit.GetUnit(Valmebex.Measure.VolumeUnit.Units.Litre);
             // Pulse values are kept in VolumeUnits. Converting to litres lets one fixed litre
             // range apply to every volume unit.
             double pulseInLLocalise = VolumeUnits.ConvertTo(pulseValue, localUnits);

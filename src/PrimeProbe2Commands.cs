@@ -1,8 +1,6 @@
 using System;
-using Valmebex.Logger.Remote;
-using Valmebex.Serial;
 using Valmebex.Measure;
-using DalleRex.CommonLib;
+using PrimeWorks.CommonLib;
 
 namespace Valmebex.Logger.PrimeProbe2
 {		

@@ -7,7 +7,6 @@ using System.Resources;
 using System.Text;
 using System.Windows.Forms;
 
-using Valmebex.GUIComponents;
 using Valmebex.Logger;
 using Valmebex.Measure;
 using Valmebex.SerialComms;

@@ -8,6 +8,13 @@ namespace Valmebex.Logger.PrimeProbe2
 	/// </summary>
 	public class PulseDuration
 	{
+		/// <summary>Indices of the pulse duration table</summary>
+		public static class Units
+		{
+			/// <summary>The table's first entry</summary>
+			public const int mSec_0_0625 = 0;
+		}
+
 		/// <summary>Pulse durations in ms</summary>
 		private static Duration[] Durations = new Duration[]{
 																new Duration(0, 16, "ms"),
