@@ -27,9 +27,8 @@ namespace Valmebex.Logger.PrimeProbe2
         public LoggerType(LoggerInfo.eType a_eType)
         {  
             // If no entry in M_arLoggers matches, m_LoggerInfo stays null and CurrentLogger
-            // returns null. PrimeLog and XiLog have no entry, so the default new
-            // LoggerType(LoggerInfo.eType.XiLog) in PP2Properties always gives a null
-            // CurrentLogger.
+            // returns null. PrimeLog and XiLog have no entry of their own: the ISOIL entry
+            // serves both.
             foreach( LoggerInfo logger in M_arLoggers)
             {
                 if( logger.CurrentType == a_eType )

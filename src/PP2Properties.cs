@@ -637,9 +637,9 @@ namespace Valmebex.Logger.PrimeProbe2
         public bool VelocityEnabled { get; set; }
 
         /// <summary>
-        /// XiLog has no entry in LoggerType.M_arLoggers, so CurrentLogger on this default is null.
+        /// 32 Hz, the entry of LoggerType.M_arLoggers that serves PrimeLog and XiLog.
         /// </summary>
-        LoggerType m_MaximumOutputFrequency = new LoggerType(LoggerInfo.eType.XiLog);
+        LoggerType m_MaximumOutputFrequency = new LoggerType(LoggerInfo.eType.ISOIL);
         /// <summary>
         /// The Maximum Outputs Frequency
         /// </summary>

@@ -345,7 +345,7 @@ namespace Valmebex.Logger.PrimeProbe2
             }
             finally
             {
-                if (!isUsingUSBPort)
+                if (isUsingUSBPort)
                     DisconnectUSB();
                 else
                     Disconnect();
@@ -432,9 +432,9 @@ namespace Valmebex.Logger.PrimeProbe2
 			// velocity is a calculated value that can be changed			
 			//////////////////////////////////////////////////////////////////////////
 			ProgressUpdate.Step(UpdateProgress, owner);
-			double dblFlow = CalculateFlow(m_Properties.PipeDiameter, PROGRAMMED_VELOCITY);
-			// The computed flow is converted from the m³/s unit into the flow units read back
-			// above before it is written as Full Scale 1.
+			double dblFlow = CalculateFlow(m_Properties.PipeDiameter, PROGRAMMED_VELOCITY) / 1000;
+			// The computed flow, in litres per second, is taken to m³/s and then converted into
+			// the flow units read back above before it is written as Full Scale 1.
 			SetFlowRateFullScale1(FlowUnit.GetUnit(FlowUnit.Units.CubicMetresPerSecond).ConvertTo(dblFlow, volume));
 
             if (!isUsingUSBPort)
@@ -447,6 +447,9 @@ namespace Valmebex.Logger.PrimeProbe2
                 // does nothing.
                 SetVolumeUnits(VolumeUnit.GetUnit(VolumeUnit.Units.Litre));
             }
+            // Pulse values are kept in cubic metres. Over serial they are written in the litres set
+            // above; over USB they travel with the cubic metres unit code.
+            Unit pulseUnits = VolumeUnit.GetUnit(isUsingUSBPort ? VolumeUnit.Units.Cubic_Metres : VolumeUnit.Units.Litre);
 
 			//////////////////////////////////////////////////////////////////////////
 			// Channel 1 pulse value
@@ -454,7 +457,7 @@ namespace Valmebex.Logger.PrimeProbe2
 			if (m_Properties.Output1.IsChannelAvailable())
 			{
 				ProgressUpdate.Step(UpdateProgress, owner);
-				SetChannel1PulseValue(m_Properties.Channel1Pulses);
+				SetChannel1PulseValue(VolumeUnit.GetUnit(VolumeUnit.Units.Cubic_Metres).ConvertTo(m_Properties.Channel1Pulses, pulseUnits));
 
 				//////////////////////////////////////////////////////////////////////////
 				// Channel 1 pulse duration
@@ -469,7 +472,7 @@ namespace Valmebex.Logger.PrimeProbe2
 			if (m_Properties.Output2.IsChannelAvailable())
 			{
 				ProgressUpdate.Step(UpdateProgress, owner);
-				SetChannel2PulseValue(m_Properties.Channel2Pulses);
+				SetChannel2PulseValue(VolumeUnit.GetUnit(VolumeUnit.Units.Cubic_Metres).ConvertTo(m_Properties.Channel2Pulses, pulseUnits));
 
 				//////////////////////////////////////////////////////////////////////////
 				// Channel 2 pulse duration
@@ -603,7 +606,7 @@ namespace Valmebex.Logger.PrimeProbe2
 
 		public override void Disconnect()
 		{
-            if (!isUsingUSBPort)
+            if (isUsingUSBPort)
                 DisconnectUSB();
             else
                 base.Disconnect();
@@ -3671,8 +3674,8 @@ namespace Valmebex.Logger.PrimeProbe2
         }
 
 		/// <summary>
-		/// Works out the maximum flow either from pipe diameter and velocity or from the full-scale
-		/// value converted to m³/s. If the decade scale for that flow differs from the channel 1
+		/// Works out the maximum flow in m³/s either from pipe diameter and velocity or from the
+		/// full-scale value. If the decade scale for that flow differs from the channel 1
 		/// pulse value, MaximumOutputFrequency is reset to logger type 0.
 		/// </summary>
 		public void CalculateFcal(bool VelocityChecked)
@@ -3681,7 +3684,7 @@ namespace Valmebex.Logger.PrimeProbe2
 
 			if (VelocityChecked)
 			{
-				dblMaxFlow = CalculateFlow(Properties.PipeDiameter, Properties.Velocity);
+				dblMaxFlow = CalculateFlow(Properties.PipeDiameter, Properties.Velocity) / 1000;
 			}
 			else
 			{

@@ -28,6 +28,25 @@ namespace Valmebex.Logger.PrimeProbe2.Tests
 		}
 
 		[Fact]
+		public void FcalOfTheProperties_ComparesTheMaximumFlowInCubicMetresPerSecond()
+		{
+			PP2Properties p = m_Logger.Properties;
+			p.PipeDiameter = 100;
+			p.Velocity = 5;
+			p.Channel1Pulses = 1;
+			m_Logger.CalculateFcal(true);
+			Assert.Equal(32, p.MaximumOutputFrequency.CurrentLogger.Value);
+
+			p.FullScale = 141.37;
+			m_Logger.CalculateFcal(false);
+			Assert.Equal(32, p.MaximumOutputFrequency.CurrentLogger.Value);
+
+			p.Channel1Pulses = 10;
+			m_Logger.CalculateFcal(false);
+			Assert.Equal(LoggerInfo.eType.None, p.MaximumOutputFrequency.CurrentLogger.CurrentType);
+		}
+
+		[Fact]
 		public void CutOffThreshold_IsAPercentageOfFiveMetresPerSecond()
 		{
 			Assert.Equal(20, m_Logger.CalculateCutOffThreshold(1 / 0.3048), 9);

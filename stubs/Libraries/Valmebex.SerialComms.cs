@@ -121,10 +121,11 @@ namespace Valmebex.SerialComms
 			m_Settings.FlowControl = eFlowControl;
 		}
 
-		/// <summary>Opens the port at the endpoint its setting gives; false when there is none</summary>
+		/// <summary>Opens the port at the endpoint its setting gives; false when there is none or it is open</summary>
 		public bool Open()
 		{
-			Close();
+			if (m_Client != null)
+				return false;
 			string strEndpoint = Environment.GetEnvironmentVariable("VALMEBEX_COM" + m_Settings.Port);
 			if (string.IsNullOrEmpty(strEndpoint) || strEndpoint.LastIndexOf(':') < 0)
 				return false;
