@@ -96,7 +96,7 @@ namespace ProbeStandIn
 			return Listen(intPort, UsbAnswer);
 		}
 
-		/// <summary>Stops listening and drops the connections</summary>
+		/// <summary>Stops listening for new connections</summary>
 		public void Stop()
 		{
 			foreach (TcpListener listener in m_Listeners)
@@ -208,7 +208,8 @@ namespace ProbeStandIn
 					case "SBVL1": case "SBVL2":
 						return "V=" + Voltages[strName[4] - '1'];
 					case "OP1PV": case "OP2PV":
-						return this["VTMUV"] + "," + this[strChannel];
+						// The console gives pulse values in cubic metres, unit code 2.
+						return "2," + (double.Parse(this[strChannel], Meter) * LitresOfVolumeUnit[this["VTMUV"]] / 1000).ToString("R", Meter);
 					case "OP1PT": case "OP2PT":
 						return this[strChannel] + ":(ms)";
 					case "FRFS1":
