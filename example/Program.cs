@@ -52,8 +52,9 @@ namespace Example
 				return 1;
 			FlowRateEventArgs flow = logger.GetFlowRateValueTechnicalUnits();
 			Console.WriteLine("Flow: {0} {1}", flow.Value, flow.Units);
+			FlowRateEventArgs total = logger.GetVolumeTotaliser();
 			Console.WriteLine("Totalisers: forward {0} {1}, forward partial {2}, reverse {3}, reverse partial {4}",
-				logger.GetVolumeTotaliser().Value, logger.GetVolumeTotaliser().Units, logger.GetVolumePartialTotaliser().Value,
+				total.Value, total.Units, logger.GetVolumePartialTotaliser().Value,
 				logger.GetVolumeNegativeTotaliser().Value, logger.GetVolumePartialNegativeTotaliser().Value);
 			logger.Disconnect();
 			return same ? 0 : 1;

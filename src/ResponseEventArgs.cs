@@ -227,14 +227,18 @@ namespace Valmebex.Logger.PrimeProbe2
 				return;
 
 			int intFrequency;
-			if (int.TryParse(arFields[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out intFrequency)
-				&& new LoggerType(intFrequency).CurrentLogger != null)
-				m_MaximumOutputFrequency = new LoggerType(intFrequency);
+			if (int.TryParse(arFields[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out intFrequency))
+			{
+				LoggerType frequency = new LoggerType(intFrequency);
+				if (frequency.CurrentLogger != null)
+					m_MaximumOutputFrequency = frequency;
+			}
 			double.TryParse(arFields[2], NumberStyles.Float, CultureInfo.InvariantCulture, out m_dblVelocity);
 			foreach (DataUnitsEnum eUnits in Enum.GetValues(typeof(DataUnitsEnum)))
 			{
-				if (new DataUnitsType(eUnits).ShortDescription == arFields[3])
-					m_PipeDiameterDisplayUnits = new DataUnitsType(eUnits);
+				DataUnitsType units = new DataUnitsType(eUnits);
+				if (units.ShortDescription == arFields[3])
+					m_PipeDiameterDisplayUnits = units;
 			}
 		}
 	}
