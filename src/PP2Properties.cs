@@ -760,7 +760,7 @@ namespace Valmebex.Logger.PrimeProbe2
                 // This is an exact floating-point comparison, so factors read back after rounding
                 // turn automatic mode off. When isusingusb is true, AutomaticFactors is left
                 // unchanged.
-                blnAutomatic = pm.GetFi() == Fi && pm.GetFp() == Fp;
+                blnAutomatic = pm.GetFi() == Fi && (SensorModel == 22 ? 1 : pm.GetFp()) == Fp;
             }
             // The given factors are stored even when they differ from the computed ones.
             m_dblInsertionFactor = Fi;
@@ -879,10 +879,8 @@ namespace Valmebex.Logger.PrimeProbe2
         public object Clone()
         {
             PP2Properties ppclone = new PP2Properties();
-            // PipeDiameter and InsertionPosition go through setters that call UpdateFiFp, and the
-            // clone's SensorModel is not copied, so a model-22 clone can get a computed Fp instead
-            // of 1. The clone's own factor and automatic fields keep their defaults, so the
-            // original's Fi, Fp and AutomaticFactors are not carried over.
+            // PipeDiameter and InsertionPosition go through setters that call UpdateFiFp, so the
+            // sensor model, the factors and AutomaticFactors are copied after them, at the end.
             ppclone.PipeDiameter = m_intPipeDiameter;
             // Reference-type values such as the insertion, units, durations, outputs, language and
             // profile are shared with the original, not duplicated.
@@ -913,10 +911,13 @@ namespace Valmebex.Logger.PrimeProbe2
             ppclone.EnergySaving = m_blnEnergySaving;
             ppclone.EnergySavingSampleNumber = m_intEnergySavingSampleNumber;
             ppclone.MeasureProfile = m_MeasureProfile;
-            // Batteries, voltages, SensorModel, the factors, VelocityEnabled,
-            // MaximumOutputFrequency, Velocity and display units are not copied. Event subscribers
-            // are not copied either.
+            // Batteries, voltages, VelocityEnabled, MaximumOutputFrequency, Velocity and display
+            // units are not copied. Event subscribers are not copied either.
             ppclone.ResetTotalisers = m_blnResetTotalisers;
+            ppclone.SensorModel = m_intSensorModel;
+            ppclone.AutomaticFactors = blnAutomatic;
+            ppclone.InsertionFactor = m_dblInsertionFactor;
+            ppclone.ProfileFactor = m_dblProfileFactor;
             
             return ppclone;
         }

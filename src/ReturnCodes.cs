@@ -75,6 +75,10 @@ namespace Valmebex.Logger.PrimeProbe2
 					case "EXEC ERR":
 						rc = new ReturnCodes(Codes.EXEC_ERR);
 						break;
+
+					case "ACCESS ERR":
+						rc = new ReturnCodes(Codes.ACCESS_ERR);
+						break;
 			
 					case "RANGE ADJ":
 						rc = new ReturnCodes(Codes.RANGE_ADJ);

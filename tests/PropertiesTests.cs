@@ -116,6 +116,25 @@ namespace Valmebex.Logger.PrimeProbe2.Tests
 		}
 
 		[Fact]
+		public void Clone_KeepsTheFactorsAndSensorModel()
+		{
+			PP2Properties props = new PP2Properties();
+			props.SensorModel = 22;
+			props.PipeDiameter = 150;
+			PP2Properties copy = (PP2Properties)props.Clone();
+			Assert.Equal(22, copy.SensorModel);
+			Assert.Equal(1, copy.ProfileFactor);
+
+			props.AutomaticFactors = false;
+			props.InsertionFactor = 1.2;
+			props.ProfileFactor = 0.9;
+			copy = (PP2Properties)props.Clone();
+			Assert.False(copy.AutomaticFactors);
+			Assert.Equal(1.2, copy.InsertionFactor);
+			Assert.Equal(0.9, copy.ProfileFactor);
+		}
+
+		[Fact]
 		public void EqualTo_ListsExactlyTheChangedCommands()
 		{
 			PP2Properties props = new PP2Properties();

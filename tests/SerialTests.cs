@@ -84,6 +84,13 @@ namespace Valmebex.Logger.PrimeProbe2.Tests
 				Assert.Equal(ReadBackResult.Succeeded,
 					session.Logger.ReadAll(null, SensorModel.PrimeProbe2Remote | SensorModel.PrimeProbe2));
 
+				// The micro sensor's automatic profile factor is 1.
+				session.Probe.Model = 22;
+				session.Probe["CFFKP"] = "1";
+				Assert.Equal(ReadBackResult.Succeeded,
+					session.Logger.ReadAll(null, SensorModel.PrimeProbe2Remote | SensorModel.PrimeProbe2));
+				Assert.True(session.Logger.Properties.AutomaticFactors);
+
 				session.Probe.Stop();
 				Assert.Equal(ReadBackResult.FailedToConnect, session.Logger.ReadAll(null, SensorModel.PrimeProbe2));
 			}
