@@ -40,7 +40,7 @@ namespace Valmebex.Logger.PrimeProbe2
         public eType CurrentType { get { return m_eType; } }
 
         /// <summary>
-        /// Outstrip programmes
+        /// Logger types
         /// </summary>
         public enum eType
         {

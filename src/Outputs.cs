@@ -113,7 +113,7 @@ namespace Valmebex.Logger.PrimeProbe2
                     break;
                 case Function.MIN_AL_FWD:
                     //ES100000227 Minimum alarm appears as 'IN' on PrimeProbe3
-                    strResult = strResult = String.Format(resources.GetString("srMinAlarm"), resources.GetString("srFwd"));
+                    strResult = String.Format(resources.GetString("srMinAlarm"), resources.GetString("srFwd"));
                     break;
                 case Function.OVERFLOW:
                     strResult = resources.GetString("srOverflow");          //!< Signal Alarm
@@ -141,11 +141,11 @@ namespace Valmebex.Logger.PrimeProbe2
         {
             // This gives all 17 functions in numeric order. GetOutputs3_40 gives the smaller set
             // for newer hardware; the ISPP3 flag is not set by either method.
-            Function[] arrCharacteristics = (Function[])Enum.GetValues(typeof(Function));
-            Outputs[] arrreturn = new Outputs[arrCharacteristics.Length];
-            for (int i = 0; i < arrCharacteristics.Length; i++)
+            Function[] arrFunctions = (Function[])Enum.GetValues(typeof(Function));
+            Outputs[] arrreturn = new Outputs[arrFunctions.Length];
+            for (int i = 0; i < arrFunctions.Length; i++)
             {
-                arrreturn[i] = new Outputs(arrCharacteristics[i]);
+                arrreturn[i] = new Outputs(arrFunctions[i]);
             }
             return arrreturn;
         }

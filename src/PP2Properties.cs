@@ -87,8 +87,8 @@ namespace Valmebex.Logger.PrimeProbe2
         MeasureProfile m_MeasureProfile = new MeasureProfile(MeasureProfile.Characteristic.MaxLife);
         Valmebex.Measure.Unit m_Volume = Valmebex.Measure.VolumeUnit.GetUnit(Valmebex.Measure.VolumeUnit.Units.Cubic_Metres);
         Valmebex.Measure.Unit m_Flow = Valmebex.Measure.FlowUnit.GetUnit(Valmebex.Measure.FlowUnit.Units.CubicMetresPerHour);
-        Valmebex.Measure.Duration m_Ch1PulseTime = PulseDuration.GetUnit(0);
-        Valmebex.Measure.Duration m_Ch2PulseTime = PulseDuration.GetUnit(0);
+        Valmebex.Measure.Duration m_Ch1PulseTime = PulseDuration.GetUnit(PulseDuration.Units.mSec_0_0625);
+        Valmebex.Measure.Duration m_Ch2PulseTime = PulseDuration.GetUnit(PulseDuration.Units.mSec_0_0625);
         double m_dblCutOffThreshold = 0.5;
         int m_intSampleTime = 1;
         Outputs m_Output1 = new Outputs(Outputs.Function.OFF);
@@ -738,9 +738,9 @@ namespace Valmebex.Logger.PrimeProbe2
             Valmebex.Measure.VolumeUnit localUnits = Valmebex.Measure.VolumeUnit.GetUnit(Valmebex.Measure.VolumeUnit.Units.Litre);
             // Pulse values are kept in VolumeUnits. Converting to litres lets one fixed litre
             // range apply to every volume unit.
-            double pulseInLLocalise = VolumeUnits.ConvertTo(pulseValue, localUnits);
+            double pulseInLitres = VolumeUnits.ConvertTo(pulseValue, localUnits);
             
-            return limit.CheckLimit(pulseInLLocalise, ref blnSuccess);
+            return limit.CheckLimit(pulseInLitres, ref blnSuccess);
         }
         /// <summary>
         /// Sets the Sensor Insertion Factor (Fi) and Profile Factor (Fp) 

@@ -118,7 +118,7 @@ namespace Valmebex.Logger.PrimeProbe2
 		/// These fixed codes are sent as they stand by the protected writes and by GetAccessFour.
 		/// </summary>
 		Access ALevelThree = new Access ( "13482", Access.AccessLevels.LevelThree );
-		Access AlevelFour = new Access ( "40000000", Access.AccessLevels.LevelFour );
+		Access ALevelFour = new Access ( "40000000", Access.AccessLevels.LevelFour );
 
 		public PrimeProbe2Commands ( PrimeProbe2Logger logger ) : base ( logger )
 		{}
@@ -152,7 +152,7 @@ namespace Valmebex.Logger.PrimeProbe2
 
 		public Access GetAccessFour ()
 		{
-			return AlevelFour ;
+			return ALevelFour ;
 		}
 
 		/// <summary>
@@ -574,9 +574,9 @@ namespace Valmebex.Logger.PrimeProbe2
 		/// <summary>
 		/// Calibration factors keep four decimals, so 1.5 is sent as "CFFKP=1.5000\r\n".
 		/// </summary>
-		public string SetProfilingFactor ( double profiingfactor )
+		public string SetProfilingFactor ( double profilingfactor )
 		{
-			return CreateWriteCommand ( Commands.CFFKP , profiingfactor, 4 );
+			return CreateWriteCommand ( Commands.CFFKP , profilingfactor, 4 );
 		}
 
 		public string SetInsertionFactor ( double insertionfactor )

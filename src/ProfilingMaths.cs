@@ -16,11 +16,11 @@ namespace Valmebex.Logger.PrimeProbe2
 		/// <summary>Centre-line insertion factor</summary>
 		private const double FiCentreLine = 38;
 
-		/// <summary>One-eigth insertion factor</summary>
-		private const double Fi_1209 = 12.09f;
+		/// <summary>Eighth-diameter insertion factor: coefficient of 1 / diameter</summary>
+		private const double FiEighthDiameter = 12.09f;
 
-		/// <summary>One-eigth profile factor</summary>
-		private const double Fi_13042 = 1.3042f;
+		/// <summary>Eighth-diameter insertion factor: coefficient of 1 / square root of the diameter</summary>
+		private const double FiEighthRoot = 1.3042f;
 
 		/// <summary>Decimal places for factor calculations and output</summary>
 		private const int decimalPlaces = 4;
@@ -91,7 +91,7 @@ namespace Valmebex.Logger.PrimeProbe2
 				case SensorInsertion.Position.SevenEightsDiameter:
 					// The 7/8 and 1/8 formulas differ only in the sign of the square-root term. A
 					// diameter of 0 gives an infinite or NaN result rather than an exception.
-					firesult = 1 + (ProfilingMaths.Fi_1209 / this.pipeDiameter) - ( ProfilingMaths.Fi_13042 / Math.Sqrt(this.pipeDiameter) );
+					firesult = 1 + (ProfilingMaths.FiEighthDiameter / this.pipeDiameter) - ( ProfilingMaths.FiEighthRoot / Math.Sqrt(this.pipeDiameter) );
 					break;
 				case SensorInsertion.Position.CentreLine:
 					// Example: 100 mm gives 1 / (1 - 38 / 314.16), about 1.1376. When the diameter
@@ -100,7 +100,7 @@ namespace Valmebex.Logger.PrimeProbe2
 					firesult = 1 / ( 1 - ( ProfilingMaths.FiCentreLine /  (Math.PI * this.pipeDiameter)));
 					break;
 				case SensorInsertion.Position.OneEighthDiameter:
-					firesult = 1 + (ProfilingMaths.Fi_1209 / this.pipeDiameter) + ( ProfilingMaths.Fi_13042 / Math.Sqrt(this.pipeDiameter) );
+					firesult = 1 + (ProfilingMaths.FiEighthDiameter / this.pipeDiameter) + ( ProfilingMaths.FiEighthRoot / Math.Sqrt(this.pipeDiameter) );
 					break;
 			}
 

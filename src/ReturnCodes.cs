@@ -39,7 +39,7 @@ namespace Valmebex.Logger.PrimeProbe2
 		private Codes m_eCode = Codes.UNKNOWN;
 
 		/// <summary>
-		/// CT
+		/// Constructor
 		/// </summary>
 		/// <param name="a_eCode">Return code</param>
 		public ReturnCodes(Codes a_eCode)

@@ -62,17 +62,16 @@ namespace Valmebex.Logger.PrimeProbe2
 			if (!isusb)
 				num--;
 
-			SensorInsertion[] grpmSensorInsertion = new SensorInsertion[num];
+			SensorInsertion[] arrSensorInsertions = new SensorInsertion[num];
 			for (int i = 0; i < ePositions.Length; i++)
 			{
-				// Index 3 is Position.None. Filling by the same index i relies on None being the
-				// last enum value, because any earlier position for i == 3 would leave a null slot
-				// and push later values out of range.
-				if (isusb || i != 3)
-					grpmSensorInsertion[i] = new SensorInsertion(ePositions[i]);
+				// Filling by the same index i relies on None being the last enum value, because an
+				// earlier None would leave a null slot and push later values out of range.
+				if (isusb || ePositions[i] != SensorInsertion.Position.None)
+					arrSensorInsertions[i] = new SensorInsertion(ePositions[i]);
 			}
 
-			return grpmSensorInsertion;
+			return arrSensorInsertions;
 		}
 
 
