@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Resources;
-using System.Text;
 using System.Windows.Forms;
 
 using Valmebex.Logger;
@@ -14,7 +13,6 @@ using Valmebex.SerialComms;
 using LibMcp;
 
 using PrimeWorks.CommonData;
-using PrimeWorks.CommonLib;
 using PrimeWorks.Utilities;
 
 using USBClassLibrary;
@@ -200,14 +198,14 @@ namespace Valmebex.Logger.PrimeProbe2
                 if (M5.IsConnected == true)
                     return true;
 
-                string p = M5.GetEntrybyActiveConnection();
+                string strEntryName = M5.GetEntrybyActiveConnection();
                 // An empty entry name means no active connection was found, so there is nothing to
                 // start.
-                if (p == "")
+                if (strEntryName == "")
                 {
                     return false;
                 }
-                M5.SetEntryName(p);
+                M5.SetEntryName(strEntryName);
                 M5.Start();
 
                 // Busy-waits on the calling thread until M5 reports connected.
@@ -232,9 +230,9 @@ namespace Valmebex.Logger.PrimeProbe2
             {
                 M5.DisconnectRas();
             }
-            catch (Exception write)
+            catch (Exception ex)
             {
-                Console.WriteLine(write.Message);
+                Console.WriteLine(ex.Message);
             }
             finally
             {
@@ -275,7 +273,7 @@ namespace Valmebex.Logger.PrimeProbe2
 			if (m_version == null)
 				return false;
 
-            return (m_version.Version >= new System.Version("3.10") ? true : false);
+            return m_version.Version >= new System.Version("3.10");
 		}
 
 		public bool IsVersion3_20orGreater()
@@ -283,7 +281,7 @@ namespace Valmebex.Logger.PrimeProbe2
             if (m_version == null)
                 return false;
 
-            return (m_version.Version >= new System.Version("3.20") ? true : false);
+            return m_version.Version >= new System.Version("3.20");
         }
 
 		public bool IsVersion3_31orGreater()
@@ -291,7 +289,7 @@ namespace Valmebex.Logger.PrimeProbe2
             if (m_version == null)
                 return false;
 
-            return (m_version.Version >= new System.Version("3.31") ? true : false);
+            return m_version.Version >= new System.Version("3.31");
         }
 
         public bool IsVersion3_40orGreater()
@@ -299,7 +297,7 @@ namespace Valmebex.Logger.PrimeProbe2
             if (m_version == null)
                 return false;
 
-            return (m_version.Version >= new System.Version("3.40") ? true : false);
+            return m_version.Version >= new System.Version("3.40");
         }
 
         /// <summary>
@@ -991,14 +989,14 @@ namespace Valmebex.Logger.PrimeProbe2
 		{
             if (!isUsingUSBPort)
             {
-                ScratchPadEventArgs Args = GetScratchPad();
+                ScratchPadEventArgs args = GetScratchPad();
 
-                if (Args.MaximumOutputFrequency != null)
-                    m_Properties.MaximumOutputFrequency = Args.MaximumOutputFrequency;
-                if (Args.Velocity != 0)
-                    m_Properties.Velocity = Args.Velocity;
-                if (Args.PipeDiameterDisplayUnits != null)
-                    m_Properties.PipeDiameterDisplayUnits = Args.PipeDiameterDisplayUnits;
+                if (args.MaximumOutputFrequency != null)
+                    m_Properties.MaximumOutputFrequency = args.MaximumOutputFrequency;
+                if (args.Velocity != 0)
+                    m_Properties.Velocity = args.Velocity;
+                if (args.PipeDiameterDisplayUnits != null)
+                    m_Properties.PipeDiameterDisplayUnits = args.PipeDiameterDisplayUnits;
             }
 		}
 
@@ -1088,15 +1086,15 @@ namespace Valmebex.Logger.PrimeProbe2
                 {
                     int startofString = outputStr.IndexOf(",") + 1;
                     outputStr = outputStr.Substring(startofString, outputStr.Length - startofString);
-                    AlarmEventArgs n = new AlarmEventArgs(new LoggerResponseEventArgs());
-                    string[] temp = outputStr.Split(';');
-                    foreach (string forStr in temp)
+                    AlarmEventArgs alarmArgs = new AlarmEventArgs(new LoggerResponseEventArgs());
+                    string[] entries = outputStr.Split(';');
+                    foreach (string entry in entries)
                     {
-                        int temp1 = forStr.IndexOf(':') + 1;
-                        string final = forStr.Substring(temp1, forStr.Length - temp1);
-                        n.Alarms.Add(final);
+                        int startofText = entry.IndexOf(':') + 1;
+                        string alarm = entry.Substring(startofText, entry.Length - startofText);
+                        alarmArgs.Alarms.Add(alarm);
                     }
-                    return n;
+                    return alarmArgs;
                 }
                 else
                 {
@@ -1660,8 +1658,7 @@ namespace Valmebex.Logger.PrimeProbe2
                         int i = outputString.IndexOf(';');
                         i = i + 1;
                         outputString = outputString.Substring(i, outputString.Length - i);
-                        SensorInsertion n = new SensorInsertion((SensorInsertion.Position)Convert.ToInt32(outputString));
-                        return n;
+                        return new SensorInsertion((SensorInsertion.Position)Convert.ToInt32(outputString));
                     }
                     using (StreamWriter sw = File.AppendText(path))
                     {
@@ -1719,8 +1716,7 @@ namespace Valmebex.Logger.PrimeProbe2
                         int startofString = outputString.IndexOf(';') + 1;
                         outputString = outputString.Substring(startofString, 1);
 
-                        Unit outUnit = VolumeUnit.GetUnit((VolumeUnit.Units)Convert.ToInt32(outputString));
-                        return outUnit;
+                        return VolumeUnit.GetUnit((VolumeUnit.Units)Convert.ToInt32(outputString));
                     }
                     using (StreamWriter sw = File.AppendText(path))
                     {
@@ -1896,10 +1892,10 @@ namespace Valmebex.Logger.PrimeProbe2
 
                         // Reads exactly one character. That matches the single-digit unit index
                         // that SetChannel1PulseValue sends before its comma.
-                        int num = Convert.ToInt16(outputString.Substring(startofUnits + 1, 1));
+                        int unitIndex = Convert.ToInt16(outputString.Substring(startofUnits + 1, 1));
 
                         m_Properties.VolumeUnits = VolumeUnit.GetUnit(VolumeUnit.Units.Cubic_Metres);
-                        return m_Properties.VolumeUnits.ConvertTo(result, VolumeUnit.GetUnit((VolumeUnit.Units)num));
+                        return m_Properties.VolumeUnits.ConvertTo(result, VolumeUnit.GetUnit((VolumeUnit.Units)unitIndex));
                     }
                     return 0;
                 }
@@ -1963,12 +1959,12 @@ namespace Valmebex.Logger.PrimeProbe2
                         // With no brackets in the reply, Split returns one element and index 1
                         // throws. The catch turns that into the channel 1 time failure.
                         string pulseUnit = outputString.Split('(', ')')[1];
-                        Duration num = PulseDuration.GetUnit(pulseTime + " " + pulseUnit);
-                        if (num == null)
+                        Duration duration = PulseDuration.GetUnit(pulseTime + " " + pulseUnit);
+                        if (duration == null)
                         {
-                            num = PulseDuration.GetUnit(PulseDuration.Units.mSec_0_0625);
+                            duration = PulseDuration.GetUnit(PulseDuration.Units.mSec_0_0625);
                         }
-                        return num;
+                        return duration;
                     }
                     return PulseDuration.GetUnit(PulseDuration.Units.mSec_0_0625);
                 }
@@ -2029,9 +2025,9 @@ namespace Valmebex.Logger.PrimeProbe2
                         int startofUnitsNumber = outputString.IndexOf(';');
 
                         double result = Convert.ToDouble(outputString.Substring(startofString, outputString.Length - startofString), System.Globalization.CultureInfo.InvariantCulture);
-                        int num = Convert.ToInt16(outputString.Substring(startofUnitsNumber + 1, 1));
+                        int unitIndex = Convert.ToInt16(outputString.Substring(startofUnitsNumber + 1, 1));
                         m_Properties.VolumeUnits = VolumeUnit.GetUnit(VolumeUnit.Units.Cubic_Metres);
-                        return m_Properties.VolumeUnits.ConvertTo(result, VolumeUnit.GetUnit((VolumeUnit.Units)num));
+                        return m_Properties.VolumeUnits.ConvertTo(result, VolumeUnit.GetUnit((VolumeUnit.Units)unitIndex));
                     }
                     return 0;
                 }
@@ -2090,12 +2086,12 @@ namespace Valmebex.Logger.PrimeProbe2
                         int endofString = outputString.LastIndexOf(':');
                         string pulseTime = outputString.Substring(startofString, endofString - startofString);
                         string pulseUnit = outputString.Split('(', ')')[1];
-                        Duration num = PulseDuration.GetUnit(pulseTime + " " + pulseUnit);
-                        if (num == null)
+                        Duration duration = PulseDuration.GetUnit(pulseTime + " " + pulseUnit);
+                        if (duration == null)
                         {
-                            num = PulseDuration.GetUnit(PulseDuration.Units.mSec_0_0625);
+                            duration = PulseDuration.GetUnit(PulseDuration.Units.mSec_0_0625);
                         }
-                        return num;
+                        return duration;
                     }
                     return PulseDuration.GetUnit(PulseDuration.Units.mSec_0_0625);
                 }
@@ -2586,7 +2582,6 @@ namespace Valmebex.Logger.PrimeProbe2
             if (isUsingUSBPort)
             {
                 string outputString = "";
-                PrimeWorks.CommonLib.LanguageConversion pp2 = new PrimeWorks.CommonLib.LanguageConversion();
                 string strCommand = m_Commands.GetAccessFour().Command + ";PDIMV=" + intValue.ToString();
                 if (M5.SendMcpCmd(strCommand, ref outputString))
                 {
@@ -2600,9 +2595,7 @@ namespace Valmebex.Logger.PrimeProbe2
                     {
                         return new ReturnCodes(ReturnCodes.Codes.OK);
                     }
-                    {
-                        return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
-                    }
+                    return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
                 }
                 return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
             }
@@ -2641,9 +2634,7 @@ namespace Valmebex.Logger.PrimeProbe2
                     {
                         return new ReturnCodes(ReturnCodes.Codes.OK);
                     }
-                    {
-                        return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
-                    }
+                    return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
                 }
                 return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
             }
@@ -2672,9 +2663,7 @@ namespace Valmebex.Logger.PrimeProbe2
                     {
                         return new ReturnCodes(ReturnCodes.Codes.OK);
                     }
-                    {
-                        return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
-                    }
+                    return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
                 }
                 return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
             }
@@ -2713,9 +2702,7 @@ namespace Valmebex.Logger.PrimeProbe2
                     {
                         return new ReturnCodes(ReturnCodes.Codes.OK);
                     }
-                    {
-                        return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
-                    }
+                    return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
                 }
                 return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
             }
@@ -2827,9 +2814,7 @@ namespace Valmebex.Logger.PrimeProbe2
                     {
                         return new ReturnCodes(ReturnCodes.Codes.OK);
                     }
-                    {
-                        return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
-                    }
+                    return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
                 }
                 System.Threading.Thread.CurrentThread.CurrentCulture = original;
                 return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
@@ -2890,9 +2875,7 @@ namespace Valmebex.Logger.PrimeProbe2
                     {
                         return new ReturnCodes(ReturnCodes.Codes.OK);
                     }
-                    {
-                        return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
-                    }
+                    return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
                 }
                 return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
             }
@@ -2940,9 +2923,7 @@ namespace Valmebex.Logger.PrimeProbe2
                     {
                         return new ReturnCodes(ReturnCodes.Codes.OK);
                     }
-                    {
-                        return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
-                    }
+                    return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
                 }
                 return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
             }
@@ -2976,9 +2957,7 @@ namespace Valmebex.Logger.PrimeProbe2
                     {
                         return new ReturnCodes(ReturnCodes.Codes.OK);
                     }
-                    {
-                        return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
-                    }
+                    return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
                 }
                 return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
             }
@@ -3019,9 +2998,7 @@ namespace Valmebex.Logger.PrimeProbe2
                     {
                         return new ReturnCodes(ReturnCodes.Codes.OK);
                     }
-                    {
-                        return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
-                    }
+                    return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
                 }
                 System.Threading.Thread.CurrentThread.CurrentCulture = original;
                 return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
@@ -3063,9 +3040,7 @@ namespace Valmebex.Logger.PrimeProbe2
                     {
                         return new ReturnCodes(ReturnCodes.Codes.OK);
                     }
-                    {
-                        return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
-                    }
+                    return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
                 }
                 System.Threading.Thread.CurrentThread.CurrentCulture = original;
                 return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
@@ -3138,9 +3113,7 @@ namespace Valmebex.Logger.PrimeProbe2
                     {
                         return new ReturnCodes(ReturnCodes.Codes.OK);
                     }
-                    {
-                        return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
-                    }
+                    return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
                 }
                 System.Threading.Thread.CurrentThread.CurrentCulture = original;
                 return new ReturnCodes(ReturnCodes.Codes.CMD_ERR);
@@ -3243,7 +3216,7 @@ namespace Valmebex.Logger.PrimeProbe2
         {
             if (isUsingUSBPort)
             {
-                int num = Convert.ToInt32((int)measureProfile.Value);
+                int num = (int)measureProfile.Value;
                 string outputString = "";
                 string strCommand = m_Commands.GetAccessFour().Command + ";MPROF=" + num.ToString();
                 if (M5.SendMcpCmd(strCommand, ref outputString))
@@ -3281,7 +3254,7 @@ namespace Valmebex.Logger.PrimeProbe2
 		{
             if (isUsingUSBPort)
             {
-                int num = Convert.ToInt32((int)output.Funct);
+                int num = (int)output.Funct;
                 if (output.Funct == Outputs.Function.SIGN)
                 {
                     num = 13;
@@ -3322,7 +3295,7 @@ namespace Valmebex.Logger.PrimeProbe2
 		{
             if (isUsingUSBPort)
             {
-                int num = Convert.ToInt32((int)output.Funct);
+                int num = (int)output.Funct;
                 if (output.Funct == Outputs.Function.SIGN)
                 {
                     num = 13;
@@ -3582,17 +3555,11 @@ namespace Valmebex.Logger.PrimeProbe2
 		/// </summary>
 		public double CalculateFlow(double a_dblPipeDiameter, double a_dblVelocity)
 		{
-            double pi = System.Math.PI;
-
 			// Divides by 1000 to go from millimetres to metres, then by 2 to go from diameter to
 			// radius. Both divisions are needed for the area to be in square metres.
-			double meters = a_dblPipeDiameter / 1000 / 2.0;
-			
-			meters = System.Math.Pow(meters, 2.0);
+			double square_metres = System.Math.Pow(a_dblPipeDiameter / 1000 / 2.0, 2.0);
 
-			double square_metres = meters;
-
-            double cubic_metres_second = pi * square_metres * a_dblVelocity;
+            double cubic_metres_second = System.Math.PI * square_metres * a_dblVelocity;
 
 			// The result is in litres per second, not cubic metres per second. A caller that wants
 			// m³/s must divide by 1000.
@@ -3609,16 +3576,11 @@ namespace Valmebex.Logger.PrimeProbe2
 		/// </summary>
 		public double CalculateVelocity(double a_dblPipeDiameter, double a_dblFlow)
 		{
-            double pi = System.Math.PI;
-
-            double meters = a_dblPipeDiameter / 1000.0 / 2.0;
-			meters = System.Math.Pow(meters, 2.0);
-
-			double square_metres = meters;
+			double square_metres = System.Math.Pow(a_dblPipeDiameter / 1000.0 / 2.0, 2.0);
 
 			// The factor of 1000 turns the m³/s capacity of one metre per second into litres, so
 			// that it matches the litres-per-second input.
-			return (a_dblFlow/ (pi * square_metres * 1000));
+			return (a_dblFlow/ (System.Math.PI * square_metres * 1000));
 		}
 
 		/// <summary>
@@ -3636,9 +3598,7 @@ namespace Valmebex.Logger.PrimeProbe2
 			}
 			else if (a_dblMaxFlow < a_Logger.Value * 10)
 			{
-			    // MAX_VELOCITY is 10.0, so this branch returns 10. It is the second decade step,
-			    // and changing that constant would also change this scale.
-			    return Fcal * (long)MAX_VELOCITY;
+			    return Fcal * 10;
 			}
 			else if (a_dblMaxFlow < a_Logger.Value * 100)
 			{
